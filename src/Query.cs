@@ -655,12 +655,13 @@ namespace Business.Query
                     {
                         continue;
                     }
-                    rd += Convert.ToDecimal(ctdg.Columns[DColumnName].CellValue(i));
-                    dd += Convert.ToDecimal(ctdg.Columns[RColumnName].CellValue(i));
+                    rd += Convert.ToDecimal(ctdg.Columns[RColumnName].CellValue(i));
+                    dd += Convert.ToDecimal(ctdg.Columns[DColumnName].CellValue(i));
                 }
-                // The footer is the sum of DColumnName divided by the sum of RColumnName, over
-                // rows where both are non-null. For example, 30 / 120 is shown as 25.00%. A zero
-                // divisor leaves the existing footer unchanged.
+                // The footer is the sum of RColumnName (numerator) divided by the sum of
+                // DColumnName (denominator), over rows where both are non-null. For example, 30
+                // done of 120 planned is shown as 25.00%. A zero denominator leaves the existing
+                // footer unchanged.
                 if (dd == 0) return;
                 ctdg.Columns[FColumnName].FooterText = string.Format("{0:0.00##%}", rd / dd);
             }
