@@ -78,7 +78,7 @@ namespace Tests
 			Ui.Enter(Ui.Find<TextBox>(q, "tBFind"), "板");
 			Assert.Equal(2, g.Splits[0].Rows.Count);
 			Ui.Enter(Ui.Find<TextBox>(q, "tBFind"), "o'clock");
-			Assert.Equal(0, g.Splits[0].Rows.Count);
+			Assert.Empty(g.Splits[0].Rows);
 			q.Close();
 		}
 

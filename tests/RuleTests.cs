@@ -81,7 +81,7 @@ namespace Tests
 			Ui.Find<TextBox>(q, "tBCode").Text = "K3";
 			q.RefreshDataView("Main");
 			Assert.Equal("(Name like '%甲%') AND (Code = 'K3')", q.DataSet.Tables["Main"].DefaultView.RowFilter);
-			Assert.Equal(1, g.Splits[0].Rows.Count);
+			Assert.Single(g.Splits[0].Rows);
 			q.Close();
 		}
 
