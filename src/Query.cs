@@ -168,7 +168,7 @@ namespace Business.Query
                         if (c.GetType() == typeof(ComboBox) || c.GetType().IsSubclassOf(typeof(ComboBox)))
                         {
                             ComboBox cb = (ComboBox)c;
-                            if (cb.Name.Substring(0, 2) == "cB")
+                            if (cb.Name.StartsWith("cB"))
                             {
                                 if (cb.Name.Length >= 2 + TableName.Length)
                                 {
@@ -194,7 +194,7 @@ namespace Business.Query
                         if (c.GetType() == typeof(Label) || c.GetType().IsSubclassOf(typeof(Label)))
                         {
                             Label lable = (Label)c;
-                            if (lable.Name.Substring(0, 2) == "lB")
+                            if (lable.Name.StartsWith("lB"))
                             {
                                 if (lable.Name.Length >= 2 + TableName.Length)
                                 {
@@ -216,7 +216,7 @@ namespace Business.Query
                         if (c.GetType() == typeof(Label) || c.GetType().IsSubclassOf(typeof(Label)))
                         {
                             Label lable = (Label)c;
-                            if (lable.Name.Substring(0, 5) == "sumlB")
+                            if (lable.Name.StartsWith("sumlB"))
                             {
                                 if (lable.Name.Length >= 5 + TableName.Length)
                                 {
@@ -238,7 +238,7 @@ namespace Business.Query
                         if (c.GetType() == typeof(TextBox) || c.GetType().IsSubclassOf(typeof(TextBox)))
                         {
                             TextBox t = (TextBox)c;
-                            if (t.Name.Substring(0, 2) == "tB")
+                            if (t.Name.StartsWith("tB"))
                             {
                                 if (t.Name.Length >= 2 + TableName.Length)
                                 {
@@ -260,7 +260,7 @@ namespace Business.Query
                         if (c.GetType() == typeof(Button) || c.GetType().IsSubclassOf(typeof(Button)))
                         {
                             Button b = (Button)c;
-                            if (b.Name.Substring(0, 2) == "bB")
+                            if (b.Name.StartsWith("bB"))
                             {
                                 if (b.Name.Length >= 2 + TableName.Length)
                                 {
@@ -302,14 +302,20 @@ namespace Business.Query
             DataView dv = new DataView(this.DataSet.Tables[this.MainTableName]);
             dv.ApplyDefaultSort = true;
             // Find searches the view sorted by primary key and returns -1 when there is no match.
-            // The index found in that sorted view becomes the binding position.
+            // The row found there becomes current at its own place in the binding's list.
             int MRec = dv.Find(SheetID);
             if (MRec == -1)
             {
                 return;
             }
             CurrencyManager cmAuto = (CurrencyManager)BindingContext[this.DataSet, this.MainTableName];
-            cmAuto.Position = MRec;
+            for (int i = 0; i < cmAuto.Count; i++)
+            {
+                if (((DataRowView)cmAuto.List[i]).Row == dv[MRec].Row)
+                {
+                    cmAuto.Position = i;
+                }
+            }
         }
         /// <summary>
         /// 红色冲单红色显示状态
@@ -899,7 +905,10 @@ namespace Business.Query
                     }
                 }
             }
-            catch { }
+            catch (System.Exception err)
+            {
+                System.Windows.Forms.MessageBox.Show(err.Message, "提示", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+            }
             //初始化树型菜单控件
             datatreeView.DatatreeViewPaint();
             QueryDBGrid.Refresh();
@@ -1273,23 +1282,29 @@ namespace Business.Query
             // for each column. They are re-attached before RecalculateSheetTable, so the
             // recalculation does raise them.
             bf.RemoveAllTableRowEvents();
-            T20.BeginEdit();
-            for (int i = 0; i < strc.Length; i++)
+            try
             {
-                sc = strd[i].Trim();
-                qc = strc[i].Trim();
-                if (T11.Columns.Contains(sc) && T14.Columns.Contains(qc))//如果主表中含有
+                T20.BeginEdit();
+                for (int i = 0; i < strc.Length; i++)
                 {
-                    // 含有并且值不是空赋值
-                    if (QueryDBGrid.Columns[qc].CellValue(QueryDBGrid.Row) != System.DBNull.Value)
-                        T20[sc] = QueryDBGrid.Columns[qc].CellValue(QueryDBGrid.Row);
+                    sc = strd[i].Trim();
+                    qc = strc[i].Trim();
+                    if (T11.Columns.Contains(sc) && T14.Columns.Contains(qc))//如果主表中含有
+                    {
+                        // 含有并且值不是空赋值
+                        if (QueryDBGrid.Columns[qc].CellValue(QueryDBGrid.Row) != System.DBNull.Value)
+                            T20[sc] = QueryDBGrid.Columns[qc].CellValue(QueryDBGrid.Row);
+                    }
                 }
+                // OtherValue runs before EndEdit, so an override can still change the row inside the
+                // same edit.
+                OtherValue(this.SheetID, T20);
+                T20.EndEdit();
             }
-            // OtherValue runs before EndEdit, so an override can still change the row inside the
-            // same edit.
-            OtherValue(this.SheetID, T20);
-            T20.EndEdit();
-            bf.AddAllTableRowEvents();
+            finally
+            {
+                bf.AddAllTableRowEvents();
+            }
             RecalculateSheetTable(T11, strRecalculateColumns, this.SubFKColumnName, this.SheetID);
         }
         /// <summary>
@@ -1338,37 +1353,43 @@ namespace Business.Query
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
             //解除表单中所有表的约束
             bf.RemoveAllTableRowEvents();
-            //只循环选中的行
-            DataRow[] drs = T14.Select("IsSelected=true");
-            foreach (DataRow T16 in drs)
+            try
             {
-                if (!IsSelectedRowValid(T11, T16, strQueryUniqueColumns, strSheetUniqueColumns, SubFKColumnName, SheetID))
+                //只循环选中的行
+                DataRow[] drs = T14.Select("IsSelected=true");
+                foreach (DataRow T16 in drs)
                 {
-                    continue;
-                }
-                DataRow T21 = T11.NewRow();//插入新行
-                T21.BeginEdit();
-                for (int i = 0; i < strc.Length; i++)
-                {
-                    sc = strd[i].Trim();
-                    qc = strc[i].Trim();
-                    if (T11.Columns.Contains(sc) && T14.Columns.Contains(qc) && T16[qc] != System.DBNull.Value)//如果详细表和查询表中的列名与用户定义一致则赋值
-                        T21[sc] = T16[qc];
-                }
+                    if (!IsSelectedRowValid(T11, T16, strQueryUniqueColumns, strSheetUniqueColumns, SubFKColumnName, SheetID))
+                    {
+                        continue;
+                    }
+                    DataRow T21 = T11.NewRow();//插入新行
+                    T21.BeginEdit();
+                    for (int i = 0; i < strc.Length; i++)
+                    {
+                        sc = strd[i].Trim();
+                        qc = strc[i].Trim();
+                        if (T11.Columns.Contains(sc) && T14.Columns.Contains(qc) && T16[qc] != System.DBNull.Value)//如果详细表和查询表中的列名与用户定义一致则赋值
+                            T21[sc] = T16[qc];
+                    }
 
-                //给主表行头ID属性赋值
-                if (SheetTableName != bf.MainTableName && T11.Columns.Contains(SubFKColumnName)
-                    && bf.DataSet.Tables[bf.MainTableName].Columns.Contains(SheetIDColumnName) && SheetID != null)
-                    T21[SubFKColumnName] = SheetID;
+                    //给主表行头ID属性赋值
+                    if (SheetTableName != bf.MainTableName && T11.Columns.Contains(SubFKColumnName)
+                        && bf.DataSet.Tables[bf.MainTableName].Columns.Contains(SheetIDColumnName) && SheetID != null)
+                        T21[SubFKColumnName] = SheetID;
 
-                // OtherValue runs after the mapped columns and the link are set, so an override
-                // sees and can replace them before the row is added.
-                OtherValue(SheetID, T21);
-                T21.EndEdit();
-                // The row is added only after EndEdit, so the table sees one finished insert.
-                T11.Rows.Add(T21);
+                    // OtherValue runs after the mapped columns and the link are set, so an override
+                    // sees and can replace them before the row is added.
+                    OtherValue(SheetID, T21);
+                    T21.EndEdit();
+                    // The row is added only after EndEdit, so the table sees one finished insert.
+                    T11.Rows.Add(T21);
+                }
             }
-            bf.AddAllTableRowEvents();
+            finally
+            {
+                bf.AddAllTableRowEvents();
+            }
             RecalculateSheetTable(T11, strRecalculateColumns, SubFKColumnName, SheetID);
         }
 

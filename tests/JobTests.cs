@@ -212,6 +212,9 @@ namespace Tests
 			Assert.Equal(1, Ui.Find<C1TrueDBGrid>(q, "dgMain").Row);
 			q.LocalParentTable("K9");
 			Assert.Equal(1, Ui.Find<C1TrueDBGrid>(q, "dgMain").Row);
+			parent.DataSet.Tables["Main"].Rows.Add("K0", "丙", null, null, null, false);
+			q.LocalParentTable("K0");
+			Assert.Equal(3, Ui.Find<C1TrueDBGrid>(q, "dgMain").Row);
 		}
 
 		[Fact]
