@@ -147,7 +147,7 @@ namespace Business.Query
                     if (c.GetType() == typeof(C1TrueDBGrid) || c.GetType().IsSubclassOf(typeof(C1TrueDBGrid)))
                     {
                         C1TrueDBGrid tdb = (C1TrueDBGrid)c;
-                        if ((tdb as C1.Win.C1TrueDBGrid.BaseGrid.Frame).DataMember == TableName)
+                        if (tdb.DataMember == TableName)
                         {
                             tdb.Visible = true;
                             if (lb != null)
@@ -1419,7 +1419,7 @@ namespace Business.Query
                     {
                         C1TrueDBGrid tdb = (C1TrueDBGrid)c;
                         // Grids are matched by DataMember, not by control name.
-                        if ((tdb as C1.Win.C1TrueDBGrid.BaseGrid.Frame).DataMember == tdbname)
+                        if (tdb.DataMember == tdbname)
                             //如果此控件的类型就是我们需要获取的控件，返回此控件对象。
                             return tdb;
                     }

@@ -8,40 +8,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace C1.Win.C1TrueDBGrid.BaseGrid
-{
-	/// <summary>
-	/// 替身: 带数据源的表格框架
-	/// </summary>
-	public class Frame : Control
-	{
-		private object dataSource;
-		private string dataMember = "";
-
-		public object DataSource
-		{
-			get { return dataSource; }
-			set { dataSource = value; Bind(); }
-		}
-		public string DataMember
-		{
-			get { return dataMember; }
-			set { dataMember = value; Bind(); }
-		}
-		protected override void OnBindingContextChanged(EventArgs e)
-		{
-			base.OnBindingContextChanged(e);
-			Bind();
-		}
-		/// <summary>
-		/// 数据源、数据成员或BindingContext改变后重新绑定
-		/// </summary>
-		protected virtual void Bind()
-		{
-		}
-	}
-}
-
 namespace C1.Win.C1TrueDBGrid
 {
 	public delegate void FetchRowStyleEventHandler(object sender, FetchRowStyleEventArgs e);
@@ -159,8 +125,10 @@ namespace C1.Win.C1TrueDBGrid
 	/// <summary>
 	/// 替身: 数据表格控件
 	/// </summary>
-	public class C1TrueDBGrid : BaseGrid.Frame
+	public class C1TrueDBGrid : Control
 	{
+		private object dataSource;
+		private string dataMember = "";
 		private C1DataColumnCollection columns = new C1DataColumnCollection();
 		private Split[] splits;
 		private CurrencyManager manager;
@@ -192,7 +160,25 @@ namespace C1.Win.C1TrueDBGrid
 		{
 			Invalidate();
 		}
-		protected override void Bind()
+		public object DataSource
+		{
+			get { return dataSource; }
+			set { dataSource = value; Bind(); }
+		}
+		public string DataMember
+		{
+			get { return dataMember; }
+			set { dataMember = value; Bind(); }
+		}
+		protected override void OnBindingContextChanged(EventArgs e)
+		{
+			base.OnBindingContextChanged(e);
+			Bind();
+		}
+		/// <summary>
+		/// 数据源、数据成员或BindingContext改变后重新绑定
+		/// </summary>
+		private void Bind()
 		{
 			if (DataSource == null || BindingContext == null) return;
 			CurrencyManager cm = (CurrencyManager)BindingContext[DataSource, DataMember];
