@@ -1204,7 +1204,7 @@ namespace Business.Query
         {
             QueryTableName = QueryTableName.Trim();
             string SheetTableName;
-            string plx = XForm.GetTableName(bf.SheetName);
+            string ParentSheetName = XForm.GetTableName(bf.SheetName);
             SheetTableName = bf.MainTableName;
             DataColumn[] dc = bf.DataSet.Tables[SheetTableName].PrimaryKey;
             if (dc.Length != 0)
@@ -1221,7 +1221,7 @@ namespace Business.Query
 
             // The two product-selection forms for customers and suppliers take no SheetID from the
             // current header row. SheetID is also left unchanged when the main table has no rows.
-            if (plx != "CustomerSelectProduct" && plx != "SupplierSelectProduct")
+            if (ParentSheetName != "CustomerSelectProduct" && ParentSheetName != "SupplierSelectProduct")
                 if (bf.DataSet.Tables[SheetTableName].Rows.Count != 0)
                 {
                     DataRowView drv = (DataRowView)bf.BindingContext[bf.DataSet, SheetTableName].Current;
@@ -1236,11 +1236,11 @@ namespace Business.Query
             {
                 //如果是表身查询则获取表身名
                 DataRelationCollection drc = bf.DataSet.Tables[SheetTableName].ChildRelations;
-                if (plx == "CustomerSelectProduct" || plx == "SupplierSelectProduct")
+                if (ParentSheetName == "CustomerSelectProduct" || ParentSheetName == "SupplierSelectProduct")
                     this.SheetTableName = SheetTableName;
                 else if (QueryTableName == "ProductCom")
                     this.SheetTableName = SheetTableName; 
-                else if (plx == "ProductModel")
+                else if (ParentSheetName == "ProductModel")
                     this.SheetTableName = "ProductModel";
                 else
                     this.SheetTableName = drc[0].ChildTable.TableName;
@@ -1270,11 +1270,10 @@ namespace Business.Query
             string qc;
             string sc;
 
-            DataTable T11 = bf.DataSet.Tables[SheetTableName];//主表表单
-            DataTable T14 = DataSet.Tables[QueryTableName];//查询表(ds为选择窗体自己的记录集)
+            DataTable SheetTable = bf.DataSet.Tables[SheetTableName];//主表表单
+            DataTable QueryTable = DataSet.Tables[QueryTableName];//查询表(ds为选择窗体自己的记录集)
             // The target is whichever header row the parent form's binding is positioned on.
-            DataRowView Pdrv = (DataRowView)bf.BindingContext[bf.DataSet, bf.MainTableName].Current;
-            DataRow T20 = Pdrv.Row;
+            DataRow MainRow = ((DataRowView)bf.BindingContext[bf.DataSet, bf.MainTableName].Current).Row;
 
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 
@@ -1284,28 +1283,28 @@ namespace Business.Query
             bf.RemoveAllTableRowEvents();
             try
             {
-                T20.BeginEdit();
+                MainRow.BeginEdit();
                 for (int i = 0; i < strc.Length; i++)
                 {
                     sc = strd[i].Trim();
                     qc = strc[i].Trim();
-                    if (T11.Columns.Contains(sc) && T14.Columns.Contains(qc))//如果主表中含有
+                    if (SheetTable.Columns.Contains(sc) && QueryTable.Columns.Contains(qc))//如果主表中含有
                     {
                         // 含有并且值不是空赋值
                         if (QueryDBGrid.Columns[qc].CellValue(QueryDBGrid.Row) != System.DBNull.Value)
-                            T20[sc] = QueryDBGrid.Columns[qc].CellValue(QueryDBGrid.Row);
+                            MainRow[sc] = QueryDBGrid.Columns[qc].CellValue(QueryDBGrid.Row);
                     }
                 }
                 // OtherValue runs before EndEdit, so an override can still change the row inside the
                 // same edit.
-                OtherValue(this.SheetID, T20);
-                T20.EndEdit();
+                OtherValue(this.SheetID, MainRow);
+                MainRow.EndEdit();
             }
             finally
             {
                 bf.AddAllTableRowEvents();
             }
-            RecalculateSheetTable(T11, strRecalculateColumns, this.SubFKColumnName, this.SheetID);
+            RecalculateSheetTable(SheetTable, strRecalculateColumns, this.SubFKColumnName, this.SheetID);
         }
         /// <summary>
         /// 将查询结果输出到某个表行表头的详细表上面去
@@ -1347,8 +1346,8 @@ namespace Business.Query
             SheetID = SheetID.Trim();
             SubFKColumnName = SubFKColumnName.Trim();
 
-            DataTable T11 = bf.DataSet.Tables[SheetTableName];//详细表表单
-            DataTable T14 = Query.DataSet.Tables[QueryTableName];//查询表(ds为选择窗体自己的记录集)
+            DataTable SheetTable = bf.DataSet.Tables[SheetTableName];//详细表表单
+            DataTable QueryTable = Query.DataSet.Tables[QueryTableName];//查询表(ds为选择窗体自己的记录集)
 
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
             //解除表单中所有表的约束
@@ -1356,41 +1355,41 @@ namespace Business.Query
             try
             {
                 //只循环选中的行
-                DataRow[] drs = T14.Select("IsSelected=true");
-                foreach (DataRow T16 in drs)
+                DataRow[] drs = QueryTable.Select("IsSelected=true");
+                foreach (DataRow SelectedRow in drs)
                 {
-                    if (!IsSelectedRowValid(T11, T16, strQueryUniqueColumns, strSheetUniqueColumns, SubFKColumnName, SheetID))
+                    if (!IsSelectedRowValid(SheetTable, SelectedRow, strQueryUniqueColumns, strSheetUniqueColumns, SubFKColumnName, SheetID))
                     {
                         continue;
                     }
-                    DataRow T21 = T11.NewRow();//插入新行
-                    T21.BeginEdit();
+                    DataRow NewRow = SheetTable.NewRow();//插入新行
+                    NewRow.BeginEdit();
                     for (int i = 0; i < strc.Length; i++)
                     {
                         sc = strd[i].Trim();
                         qc = strc[i].Trim();
-                        if (T11.Columns.Contains(sc) && T14.Columns.Contains(qc) && T16[qc] != System.DBNull.Value)//如果详细表和查询表中的列名与用户定义一致则赋值
-                            T21[sc] = T16[qc];
+                        if (SheetTable.Columns.Contains(sc) && QueryTable.Columns.Contains(qc) && SelectedRow[qc] != System.DBNull.Value)//如果详细表和查询表中的列名与用户定义一致则赋值
+                            NewRow[sc] = SelectedRow[qc];
                     }
 
                     //给主表行头ID属性赋值
-                    if (SheetTableName != bf.MainTableName && T11.Columns.Contains(SubFKColumnName)
+                    if (SheetTableName != bf.MainTableName && SheetTable.Columns.Contains(SubFKColumnName)
                         && bf.DataSet.Tables[bf.MainTableName].Columns.Contains(SheetIDColumnName) && SheetID != null)
-                        T21[SubFKColumnName] = SheetID;
+                        NewRow[SubFKColumnName] = SheetID;
 
                     // OtherValue runs after the mapped columns and the link are set, so an override
                     // sees and can replace them before the row is added.
-                    OtherValue(SheetID, T21);
-                    T21.EndEdit();
+                    OtherValue(SheetID, NewRow);
+                    NewRow.EndEdit();
                     // The row is added only after EndEdit, so the table sees one finished insert.
-                    T11.Rows.Add(T21);
+                    SheetTable.Rows.Add(NewRow);
                 }
             }
             finally
             {
                 bf.AddAllTableRowEvents();
             }
-            RecalculateSheetTable(T11, strRecalculateColumns, SubFKColumnName, SheetID);
+            RecalculateSheetTable(SheetTable, strRecalculateColumns, SubFKColumnName, SheetID);
         }
 
         
