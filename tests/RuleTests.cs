@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// 各项工作所依赖的规则、分支和错误路径
+	/// 选择、合计、存取和布局所依赖的规则、分支和错误路径
 	/// </summary>
 	public class RuleTests
 	{

@@ -12,9 +12,9 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// 每项工作一个测试,经例子的表单和布局
+	/// 像例子一样打开选择和查询窗体并使用它们
 	/// </summary>
-	public class JobTests
+	public class WindowTests
 	{
 		[Fact]
 		public void OpenOverSheetShowsLoadedRowsAndCloseLeavesRegistry()
