@@ -874,7 +874,7 @@ namespace Business.Query
                     // are loaded. Otherwise the overall product balance is used.
                     if (ParentSheet.DataSet.Tables[ParentSheet.MainTableName].Columns.Contains("StorehouseID"))
                     {
-                        CurrencyManager cm = (CurrencyManager)ParentSheet.BindingContext[ParentSheet.DataSet, ParentSheet.MainTableName];
+                        BindingManagerBase cm = ParentSheet.BindingContext[ParentSheet.DataSet, ParentSheet.MainTableName];
                         DataRowView pDataRowView = (DataRowView)cm.Current;
                         string thisStorehouseID = pDataRowView["StorehouseID"].ToString();
                         // Single quotes in the storehouse ID are doubled so the value stays inside
